@@ -7,8 +7,8 @@ namespace Fentetia.Interop
   using System.Linq;
 
   /// <summary>
-  /// Every instance works on one driver state per process, and each connected instance (see
-  /// Initialize) hears every change of it, raised only when a value really changes.
+  /// Every instance works on one driver state per process and, until disposed, hears every change
+  /// of it, raised only when a value really changes.
   /// </summary>
   public class FentetiaGateway : IFentetiaGateway, IDisposable
   {
@@ -16,7 +16,7 @@ namespace Fentetia.Interop
     private const float GEQRangeMax = 12;
 
     private static readonly object LockObject = new object();
-    private static readonly List<FentetiaGateway> Connected = new List<FentetiaGateway>();
+    private static readonly List<FentetiaGateway> Instances = new List<FentetiaGateway>();
 
     /// <summary>
     /// The six user profiles and the four demo profiles 224 to 227.
@@ -34,6 +34,14 @@ namespace Fentetia.Interop
     private static bool isInDemoMode;
     private static int profileBeforeDemo;
     private static bool enabledBeforeDemo;
+
+    public FentetiaGateway()
+    {
+      lock (LockObject)
+      {
+        Instances.Add(this);
+      }
+    }
 
     public event EventHandler<EnableStateChangedEventArgs> EnableStateChanged;
 
@@ -94,21 +102,17 @@ namespace Fentetia.Interop
     }
 
     /// <summary>
-    /// Connects this instance to the driver, so that it raises the driver's events.
+    /// There is no driver to connect to: an instance works from its construction on.
     /// </summary>
     public void Initialize()
     {
-      lock (LockObject)
-      {
-        Connected.Add(this);
-      }
     }
 
     public void Dispose()
     {
       lock (LockObject)
       {
-        Connected.Remove(this);
+        Instances.Remove(this);
       }
     }
 
@@ -218,7 +222,7 @@ namespace Fentetia.Interop
         }
 
         CustomProfileNames[profileId - 4] = name;
-        listeners = Connected.ToArray();
+        listeners = Instances.ToArray();
       }
 
       foreach (var gateway in listeners)
@@ -250,7 +254,7 @@ namespace Fentetia.Interop
     }
 
     /// <summary>
-    /// Applies a change to the driver's state, then raises on every connected instance the events
+    /// Applies a change to the driver's state, then raises on every instance the events
     /// of the values that it really changed.
     /// </summary>
     private static void Change(Action change)
@@ -263,7 +267,7 @@ namespace Fentetia.Interop
         before = new State();
         change();
         after = new State();
-        listeners = Connected.ToArray();
+        listeners = Instances.ToArray();
       }
 
       foreach (var gateway in listeners)
