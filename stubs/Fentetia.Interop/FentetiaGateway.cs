@@ -1,25 +1,41 @@
-// Stand-in for the audio driver's gateway: the driver is a device that is not here. It keeps the
-// driver's state in this process alone and analyses no audio.
+// Stand-in for the audio driver's gateway: the driver is a device that is not here. Like the
+// driver, it keeps one state for the whole machine: every process shares it through the plain-text
+// file FentetiaGateway.state in the user's temp folder. It analyses no audio.
 namespace Fentetia.Interop
 {
   using System;
   using System.Collections.Generic;
+  using System.Globalization;
+  using System.IO;
   using System.Linq;
+  using System.Threading;
 
   /// <summary>
-  /// Every instance works on one driver state per process and, until disposed, hears every change
-  /// of it, raised only when a value really changes.
+  /// Every instance works on the one driver state of the machine and, until disposed, hears every
+  /// change of it, raised only when a value really changes: a change made in this process at once,
+  /// one made by another process within a sampling period.
   /// </summary>
   public class FentetiaGateway : IFentetiaGateway, IDisposable
   {
     private const int BandCount = 20;
     private const float GEQRangeMax = 12;
 
+    private static readonly string StatePath = Path.Combine(Path.GetTempPath(), "FentetiaGateway.state");
+
+    /// <summary>
+    /// Held across processes while the state file is read or written.
+    /// </summary>
+    private static readonly Mutex FileLock = new Mutex(false, "FentetiaGatewayState");
+
+    /// <summary>
+    /// Guards the instances and keeps this process's events in order.
+    /// </summary>
     private static readonly object LockObject = new object();
     private static readonly List<FentetiaGateway> Instances = new List<FentetiaGateway>();
 
     /// <summary>
-    /// The six user profiles and the four demo profiles 224 to 227.
+    /// The six user profiles and the four demo profiles 224 to 227. This and the fields below hold
+    /// the state as this process last read or wrote it, and are used under FileLock alone.
     /// </summary>
     private static readonly Dictionary<int, Profile> Profiles =
       new[] { 0, 1, 2, 3, 4, 5, 224, 225, 226, 227 }.ToDictionary(id => id, id => new Profile());
@@ -35,12 +51,27 @@ namespace Fentetia.Interop
     private static int profileBeforeDemo;
     private static bool enabledBeforeDemo;
 
+    /// <summary>
+    /// The state while no file holds one; made from the defaults above, so it must follow them.
+    /// </summary>
+    private static readonly string[] Defaults = Lines();
+
+    /// <summary>
+    /// Where another process's changes are raised: the window's dispatcher, or the timer's thread.
+    /// </summary>
+    private readonly SynchronizationContext context = SynchronizationContext.Current;
+    private readonly Timer timer;
+    private State reported;
+
     public FentetiaGateway()
     {
       lock (LockObject)
       {
+        this.reported = Read(() => new State());
         Instances.Add(this);
       }
+
+      this.timer = new Timer(this.OnTimer, null, this.VisualizationSamplingPeriod, this.VisualizationSamplingPeriod);
     }
 
     public event EventHandler<EnableStateChangedEventArgs> EnableStateChanged;
@@ -110,6 +141,7 @@ namespace Fentetia.Interop
 
     public void Dispose()
     {
+      this.timer.Dispose();
       lock (LockObject)
       {
         Instances.Remove(this);
@@ -213,33 +245,67 @@ namespace Fentetia.Interop
 
     public void SetCustomProfileName(int profileId, string name)
     {
-      FentetiaGateway[] listeners;
-      lock (LockObject)
-      {
-        if (CustomProfileNames[profileId - 4] == name)
-        {
-          return;
-        }
+      Change(() => CustomProfileNames[profileId - 4] = name);
+    }
 
-        CustomProfileNames[profileId - 4] = name;
-        listeners = Instances.ToArray();
+    /// <summary>
+    /// Reads the file's state, or the defaults where there is none, under the lock that holds
+    /// across processes.
+    /// </summary>
+    private static T Read<T>(Func<T> read)
+    {
+      try
+      {
+        FileLock.WaitOne();
+      }
+      catch (AbandonedMutexException)
+      {
+        // A process ended while it held the lock, which this thread now holds.
       }
 
-      foreach (var gateway in listeners)
+      try
       {
-        var handler = gateway.CustomProfilesChanged;
-        if (handler != null)
-        {
-          handler(gateway, EventArgs.Empty);
-        }
+        Load(File.Exists(StatePath) ? File.ReadAllLines(StatePath) : Defaults);
+        return read();
+      }
+      finally
+      {
+        FileLock.ReleaseMutex();
       }
     }
 
-    private static T Read<T>(Func<T> read)
+    /// <summary>
+    /// The state as lines: the active profile, the enable state, demo mode, the profile and enable
+    /// state to go back to, the two custom names, then for each profile its id, equalizer and gains.
+    /// </summary>
+    private static string[] Lines()
     {
-      lock (LockObject)
+      var lines = new List<string>
       {
-        return read();
+        activeProfile.ToString(CultureInfo.InvariantCulture), isEnabled.ToString(), isInDemoMode.ToString(),
+        profileBeforeDemo.ToString(CultureInfo.InvariantCulture), enabledBeforeDemo.ToString(),
+      };
+      lines.AddRange(CustomProfileNames);
+      lines.AddRange(Profiles.Select(pair => string.Join(" ", new float[] { pair.Key, pair.Value.Equalizer }
+        .Concat(pair.Value.Gains).Select(value => value.ToString("R", CultureInfo.InvariantCulture)))));
+      return lines.ToArray();
+    }
+
+    private static void Load(string[] lines)
+    {
+      activeProfile = int.Parse(lines[0], CultureInfo.InvariantCulture);
+      isEnabled = bool.Parse(lines[1]);
+      isInDemoMode = bool.Parse(lines[2]);
+      profileBeforeDemo = int.Parse(lines[3], CultureInfo.InvariantCulture);
+      enabledBeforeDemo = bool.Parse(lines[4]);
+      CustomProfileNames[0] = lines[5];
+      CustomProfileNames[1] = lines[6];
+      foreach (string line in lines.Skip(7))
+      {
+        float[] values = line.Split(' ').Select(value => float.Parse(value, CultureInfo.InvariantCulture)).ToArray();
+        Profile profile = Profiles[(int)values[0]];
+        profile.Equalizer = (int)values[1];
+        Array.Copy(values, 2, profile.Gains, 0, BandCount);
       }
     }
 
@@ -254,48 +320,96 @@ namespace Fentetia.Interop
     }
 
     /// <summary>
-    /// Applies a change to the driver's state, then raises on every instance the events
-    /// of the values that it really changed.
+    /// Applies a change to the driver's state and writes it back under the lock, then raises on
+    /// every instance of this process the events of the values that changed since it last reported.
     /// </summary>
     private static void Change(Action change)
     {
-      State before;
-      State after;
-      FentetiaGateway[] listeners;
+      Read(() =>
+      {
+        change();
+        File.WriteAllLines(StatePath, Lines());
+        return true;
+      });
+
       lock (LockObject)
       {
-        before = new State();
-        change();
-        after = new State();
-        listeners = Instances.ToArray();
+        State now = Read(() => new State());
+        foreach (var gateway in Instances.ToArray())
+        {
+          gateway.Report(now);
+        }
+      }
+    }
+
+    /// <summary>
+    /// Every sampling period, looks for another process's change and raises it where this instance
+    /// was made.
+    /// </summary>
+    private void OnTimer(object unused)
+    {
+      if (Read(() => new State()).SameAs(this.reported))
+      {
+        return;
       }
 
-      foreach (var gateway in listeners)
+      if (this.context != null)
       {
-        if (before.Enabled != after.Enabled)
-        {
-          Raise(gateway.EnableStateChanged, gateway, new EnableStateChangedEventArgs(after.Enabled));
-        }
+        this.context.Post(delegate { this.Poll(); }, null);
+      }
+      else
+      {
+        this.Poll();
+      }
+    }
 
-        if (before.Profile != after.Profile)
+    private void Poll()
+    {
+      lock (LockObject)
+      {
+        if (Instances.Contains(this))
         {
-          Raise(gateway.ActiveProfileChanged, gateway, new ActiveProfileChangedEventArgs(after.Profile));
+          this.Report(Read(() => new State()));
         }
+      }
+    }
 
-        if (before.Dirty != after.Dirty)
-        {
-          Raise(gateway.ProfileDirtyStateChanged, gateway, new ProfileDirtyStateChangedEventArgs(after.Dirty));
-        }
+    /// <summary>
+    /// Raises the events of the values that differ from those this instance last reported.
+    /// </summary>
+    private void Report(State now)
+    {
+      State before = this.reported;
+      this.reported = now;
+      if (before.Enabled != now.Enabled)
+      {
+        Raise(this.EnableStateChanged, this, new EnableStateChangedEventArgs(now.Enabled));
+      }
 
-        if (before.EQDirty != after.EQDirty)
-        {
-          Raise(gateway.ProfileEQDirtyStateChanged, gateway, new ProfileEQDirtyStateChangedEventArgs(after.EQDirty));
-        }
+      if (before.Profile != now.Profile)
+      {
+        Raise(this.ActiveProfileChanged, this, new ActiveProfileChangedEventArgs(now.Profile));
+      }
 
-        if (before.Equalizer != after.Equalizer)
-        {
-          Raise(gateway.IsIntelligentEqualizerEnabledChanged, gateway, new IEQStateChangedEventArgs(after.Equalizer));
-        }
+      if (before.Dirty != now.Dirty)
+      {
+        Raise(this.ProfileDirtyStateChanged, this, new ProfileDirtyStateChangedEventArgs(now.Dirty));
+      }
+
+      if (before.EQDirty != now.EQDirty)
+      {
+        Raise(this.ProfileEQDirtyStateChanged, this, new ProfileEQDirtyStateChangedEventArgs(now.EQDirty));
+      }
+
+      if (before.Equalizer != now.Equalizer)
+      {
+        Raise(this.IsIntelligentEqualizerEnabledChanged, this, new IEQStateChangedEventArgs(now.Equalizer));
+      }
+
+      var handler = this.CustomProfilesChanged;
+      if ((before.Names != now.Names) && (handler != null))
+      {
+        handler(this, EventArgs.Empty);
       }
     }
 
@@ -328,7 +442,7 @@ namespace Fentetia.Interop
     }
 
     /// <summary>
-    /// What the driver's events report, read when made; made under the lock.
+    /// What the driver's events report, read when made; made under FileLock.
     /// </summary>
     private sealed class State
     {
@@ -337,6 +451,13 @@ namespace Fentetia.Interop
       public readonly int Equalizer = Profiles[activeProfile].Equalizer;
       public readonly bool Dirty = Profiles[activeProfile].IsDirty;
       public readonly bool EQDirty = Profiles[activeProfile].IsEQDirty;
+      public readonly string Names = string.Join("\n", CustomProfileNames);
+
+      public bool SameAs(State other)
+      {
+        return (this.Profile == other.Profile) && (this.Enabled == other.Enabled) && (this.Equalizer == other.Equalizer)
+          && (this.Dirty == other.Dirty) && (this.EQDirty == other.EQDirty) && (this.Names == other.Names);
+      }
     }
   }
 }

@@ -6,8 +6,8 @@ using Xunit;
 namespace Fentetia.Pcee.Tests
 {
     /// <summary>
-    /// The stand-in gateway's state is process-wide: every test that uses it is in this class, and
-    /// each sets the state it starts from.
+    /// The stand-in gateway's state is shared by every process: every test that uses it is in this
+    /// class, and each sets the state it starts from.
     /// </summary>
     public class CommandParserTests
     {
