@@ -325,16 +325,15 @@ namespace Fentetia.Interop
     /// </summary>
     private static void Change(Action change)
     {
-      Read(() =>
+      State now = Read(() =>
       {
         change();
         File.WriteAllLines(StatePath, Lines());
-        return true;
+        return new State();
       });
 
       lock (LockObject)
       {
-        State now = Read(() => new State());
         foreach (var gateway in Instances.ToArray())
         {
           gateway.Report(now);
