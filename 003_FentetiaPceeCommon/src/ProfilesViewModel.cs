@@ -117,14 +117,14 @@ namespace Fentetia.Pcee.Common
       set
       {
         // The field is set before the loop. Each profile's IsActive change re-enters
-        // OnProfilePropertyChanged, and this guard stops the recursion there. Only the six fixed
-        // profiles are updated.
+        // OnProfilePropertyChanged, and this guard stops the recursion there. The six fixed
+        // profiles and the custom list are updated.
         if (activeProfileId != value)
         {
           activeProfileId = value;
           lock (this.lockObject)
           {
-            foreach (var p in allProfiles.ToList())
+            foreach (var p in allProfiles.Concat(customProfiles).ToList())
             {
               p.IsActive = (p.Id == value);
             }

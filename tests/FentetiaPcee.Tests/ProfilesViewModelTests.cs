@@ -24,6 +24,17 @@ namespace Fentetia.Pcee.Tests
             Assert.True(profiles.Custom1.IsActive);
             Assert.Equal(4, profiles.ActiveProfileId);
             Assert.Equal("Custom 1", profiles.ActiveProfileName);
+
+            var added = new ProfileInfo(6) { Name = "Mine" };
+            profiles.Add(added);
+            profiles.ChangeProfile.Execute(6);
+
+            Assert.True(added.IsActive);
+            Assert.Equal("Mine", profiles.ActiveProfileName);
+
+            profiles.ChangeProfile.Execute(0);
+
+            Assert.False(added.IsActive);
         }
 
         [Fact]
