@@ -62,9 +62,9 @@ namespace Fentetia.Pcee.Common
             using (NamedPipeClientStream theClient = new NamedPipeClientStream(".", uniqueInstanceName, PipeDirection.Out))
                 try
                 {
-                    // Connect has no timeout and blocks until the first instance is waiting for a
-                    // connection.
-                    theClient.Connect();
+                    // Connect waits up to five seconds for the first instance to wait for a
+                    // connection; when it has gone, the arguments are dropped.
+                    theClient.Connect(5000);
                     BinaryWriter bw = new BinaryWriter(theClient);
                     try
                     {
@@ -83,6 +83,9 @@ namespace Fentetia.Pcee.Common
                     }
                 }
                 catch (UnauthorizedAccessException)
+                {
+                }
+                catch (TimeoutException)
                 {
                 }
         }
