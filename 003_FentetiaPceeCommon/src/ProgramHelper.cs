@@ -74,17 +74,19 @@ namespace Fentetia.Pcee.Common
 
     public static FentetiaGateway InitializeAndVerifyVersion()
     {
+      FentetiaGateway fentetiaGateway = null;
       try
       {
         Version assemblyVersion = typeof(ProgramHelper).Assembly.GetName().Version;
 
-        var fentetiaGateway = new FentetiaGateway();
+        fentetiaGateway = new FentetiaGateway();
         Version internalVersion = fentetiaGateway.Version;
         
         // Only major and minor must match; build and revision may differ.
         if ((internalVersion.Major != assemblyVersion.Major) || (internalVersion.Minor != assemblyVersion.Minor))
         {
           string message = string.Format(CultureInfo.CurrentCulture, Resources.IDS_ERROR_03, internalVersion, assemblyVersion);
+          fentetiaGateway.Dispose();
           MessageBox.Show(message, "Fentetia Digital Plus Home Theater", MessageBoxButton.OK, MessageBoxImage.Error);
           // Shutdown does not stop the caller immediately, so both failure paths return null, and
           // callers must check for it.
@@ -98,6 +100,11 @@ namespace Fentetia.Pcee.Common
       }
       catch
       {
+        if (fentetiaGateway != null)
+        {
+          fentetiaGateway.Dispose();
+        }
+
         MessageBox.Show(Resources.IDS_ERROR_01, "Fentetia Digital Plus Home Theater", MessageBoxButton.OK, MessageBoxImage.Error);
         Exit(1);
         return null;
