@@ -102,9 +102,13 @@ namespace Fentetia.Pcee.Editor
             	UpdateIEQTooltip();
             };
             // Re-run on display changes too, so a smaller work area after a resolution change
-            // shrinks the window again.
+            // shrinks the window again. The static event lets go of the window when it closes.
             this.Loaded += ResizeToFitScreen;
             SystemEvents.DisplaySettingsChanged += ResizeToFitScreen;
+            this.Closed += (s, e) =>
+            {
+                SystemEvents.DisplaySettingsChanged -= ResizeToFitScreen;
+            };
             this.SizeChanged += (s, e) =>
             {
                 // Recentres on every size change. For example, a 1920 x 1040 work area and a 1014
