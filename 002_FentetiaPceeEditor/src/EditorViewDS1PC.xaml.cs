@@ -519,7 +519,7 @@ namespace Fentetia.Pcee.Editor
         /// </summary>
         public virtual void Refresh()
         {
-            this.RaiseChanged((string)null);
+            this.RaiseChanged(null);
         }
     }
 }

@@ -146,7 +146,7 @@ namespace Fentetia.Pcee.Common
       int timerLimit = Gateway.GetVisualizationSamplingPeriod();
       VisualizationTimer = new DispatcherTimer()
       {
-        Interval = TimeSpan.FromMilliseconds(Math.Max((int)timerLimit, (int)50))
+        Interval = TimeSpan.FromMilliseconds(Math.Max(timerLimit, 50))
       };
       // DispatcherTimer ticks on the dispatcher thread that created it, so the observable items
       // are updated there.
@@ -464,8 +464,7 @@ namespace Fentetia.Pcee.Common
     {
       // Any Profiles property change lands here. OnProfileSelected writes the gateway only when
       // the id differs.
-      int profileId = this.Profiles.ActiveProfileId;
-      this.OnProfileSelected(profileId);
+      this.OnProfileSelected(this.Profiles.ActiveProfileId);
     }
 
     protected virtual void OnProfileSelected(int newProfileId)

@@ -35,7 +35,7 @@ namespace Fentetia.Pcee.Common
           string keyValueName = string.Format(
             CultureInfo.InvariantCulture,
             "{{DD0DF94B-53A2-4a92-854E-91F42E28FD7B}},{0}",
-            new object[] { key });
+            key);
 
           return (TValue)appKeys.GetValue(keyValueName, defaultValue);
         }

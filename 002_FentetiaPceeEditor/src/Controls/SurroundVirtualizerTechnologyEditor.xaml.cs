@@ -59,13 +59,13 @@ namespace Fentetia.Pcee.Editor.Controls
         /// </summary>
         public object Speakers
         {
-            get { return (object)GetValue(SpeakersProperty); }
+            get { return GetValue(SpeakersProperty); }
             set { SetValue(SpeakersProperty, value); }
         }
 
         public object Headphones
         {
-            get { return (object)GetValue(HeadphonesProperty); }
+            get { return GetValue(HeadphonesProperty); }
             set { SetValue(HeadphonesProperty, value); }
         }
 
