@@ -140,7 +140,7 @@ namespace Fentetia.Pcee.Demo
             if (e.ErrorException != null && (e.ErrorException is InvalidWmpVersionException) &&
                 !this.isShowingMessageBox)
             {
-                var message = string.Format(CultureInfo.CurrentCulture, Common.Properties.Resources.IDS_ERROR_05, @"Fentetia Digital Plus Advanced Audio");
+                var message = string.Format(CultureInfo.CurrentCulture, Common.Properties.Resources.IDS_ERROR_05, Common.Properties.BrandingConstants.DaaProductName);
                 var r = this.ShowMessageBox(message, MessageBoxButton.OKCancel, MessageBoxImage.Warning);
                 if (r == System.Windows.MessageBoxResult.OK)
                 {
@@ -341,7 +341,7 @@ namespace Fentetia.Pcee.Demo
             var r = System.Windows.MessageBox.Show(
                 parentWindow,
                 messageBoxText,
-                "Fentetia Digital Plus Advanced Audio",
+                Common.Properties.BrandingConstants.DaaProductName,
                 button,
                 icon);
             parentWindow.Close();

@@ -87,7 +87,7 @@ namespace Fentetia.Pcee.Common
         {
           string message = string.Format(CultureInfo.CurrentCulture, Resources.IDS_ERROR_03, internalVersion, assemblyVersion);
           fentetiaGateway.Dispose();
-          MessageBox.Show(message, "Fentetia Digital Plus Home Theater", MessageBoxButton.OK, MessageBoxImage.Error);
+          MessageBox.Show(message, BrandingConstants.DhtProductName, MessageBoxButton.OK, MessageBoxImage.Error);
           // Shutdown does not stop the caller immediately, so both failure paths return null, and
           // callers must check for it.
           ProgramHelper.Exit(3);
@@ -105,7 +105,7 @@ namespace Fentetia.Pcee.Common
           fentetiaGateway.Dispose();
         }
 
-        MessageBox.Show(Resources.IDS_ERROR_01, "Fentetia Digital Plus Home Theater", MessageBoxButton.OK, MessageBoxImage.Error);
+        MessageBox.Show(Resources.IDS_ERROR_01, BrandingConstants.DhtProductName, MessageBoxButton.OK, MessageBoxImage.Error);
         Exit(1);
         return null;
       }
