@@ -180,8 +180,8 @@ namespace Fentetia.Pcee.Editor
             {
                 ToggleVisibility(Custom1TextBox);
                 Custom1TextBox.Text = Custom1ProfileText;
-                TextBlock sendingBlock = (TextBlock)Custom1ToggleControl.Template.FindName("ContentControlTextBlock", Custom1ToggleControl);
-                ToggleVisibility(sendingBlock);
+                TextBlock contentTextBlock = (TextBlock)Custom1ToggleControl.Template.FindName("ContentControlTextBlock", Custom1ToggleControl);
+                ToggleVisibility(contentTextBlock);
             }
         }
 
@@ -191,8 +191,8 @@ namespace Fentetia.Pcee.Editor
             {
                 ToggleVisibility(Custom2TextBox);
                 Custom2TextBox.Text = Custom2ProfileText;
-                TextBlock sendingBlock = (TextBlock)Custom2ToggleControl.Template.FindName("ContentControlTextBlock", Custom2ToggleControl);
-                ToggleVisibility(sendingBlock);
+                TextBlock contentTextBlock = (TextBlock)Custom2ToggleControl.Template.FindName("ContentControlTextBlock", Custom2ToggleControl);
+                ToggleVisibility(contentTextBlock);
             }
         }
 
@@ -201,15 +201,15 @@ namespace Fentetia.Pcee.Editor
             // The text box and the template's "ContentControlTextBlock" are always toggled
             // together, so exactly one of them shows.
             ToggleVisibility(Custom1TextBox);
-            TextBlock sender2 = (TextBlock)Custom1ToggleControl.Template.FindName("ContentControlTextBlock", Custom1ToggleControl);
-            ToggleVisibility(sender2);
+            TextBlock contentTextBlock = (TextBlock)Custom1ToggleControl.Template.FindName("ContentControlTextBlock", Custom1ToggleControl);
+            ToggleVisibility(contentTextBlock);
         }
 
         void Custom2Toggle_OnDoubleClick(object sender, MouseButtonEventArgs e)
         {
             ToggleVisibility(Custom2TextBox);
-            TextBlock sender2 = (TextBlock)Custom2ToggleControl.Template.FindName("ContentControlTextBlock", Custom2ToggleControl);
-            ToggleVisibility(sender2);
+            TextBlock contentTextBlock = (TextBlock)Custom2ToggleControl.Template.FindName("ContentControlTextBlock", Custom2ToggleControl);
+            ToggleVisibility(contentTextBlock);
         }
 
         /// <summary>
@@ -228,15 +228,15 @@ namespace Fentetia.Pcee.Editor
                     viewModel.Gateway.SetCustomProfileName(4, Custom1ProfileText);
                     viewModel.OnActiveProfileChanged();
                     ToggleVisibility(Custom1TextBox);
-                    TextBlock sender1 = (TextBlock)Custom1ToggleControl.Template.FindName("ContentControlTextBlock", Custom1ToggleControl);
-                    ToggleVisibility(sender1);
+                    TextBlock contentTextBlock = (TextBlock)Custom1ToggleControl.Template.FindName("ContentControlTextBlock", Custom1ToggleControl);
+                    ToggleVisibility(contentTextBlock);
                 }
                 else
                 {
                     ToggleVisibility(Custom1TextBox);
                     Custom1TextBox.Text = Custom1ProfileText;
-                    TextBlock sender1 = (TextBlock)Custom1ToggleControl.Template.FindName("ContentControlTextBlock", Custom1ToggleControl);
-                    ToggleVisibility(sender1);
+                    TextBlock contentTextBlock = (TextBlock)Custom1ToggleControl.Template.FindName("ContentControlTextBlock", Custom1ToggleControl);
+                    ToggleVisibility(contentTextBlock);
                 }
             }
             else if (e.Key == Key.Escape)
@@ -245,8 +245,8 @@ namespace Fentetia.Pcee.Editor
                 // from it.
                 ToggleVisibility(Custom1TextBox);
                 Custom1TextBox.Text = Custom1ProfileText;
-                TextBlock sender2 = (TextBlock)Custom1ToggleControl.Template.FindName("ContentControlTextBlock", Custom1ToggleControl);
-                ToggleVisibility(sender2);
+                TextBlock contentTextBlock = (TextBlock)Custom1ToggleControl.Template.FindName("ContentControlTextBlock", Custom1ToggleControl);
+                ToggleVisibility(contentTextBlock);
             }
         }
 
@@ -264,23 +264,23 @@ namespace Fentetia.Pcee.Editor
                     viewModel.Gateway.SetCustomProfileName(5, Custom2ProfileText);
                     viewModel.OnActiveProfileChanged();
                     ToggleVisibility(Custom2TextBox);
-                    TextBlock sender1 = (TextBlock)Custom2ToggleControl.Template.FindName("ContentControlTextBlock", Custom2ToggleControl);
-                    ToggleVisibility(sender1);
+                    TextBlock contentTextBlock = (TextBlock)Custom2ToggleControl.Template.FindName("ContentControlTextBlock", Custom2ToggleControl);
+                    ToggleVisibility(contentTextBlock);
                 }
                 else
                 {
                     ToggleVisibility(Custom2TextBox);
                     Custom2TextBox.Text = Custom2ProfileText;
-                    TextBlock sender1 = (TextBlock)Custom2ToggleControl.Template.FindName("ContentControlTextBlock", Custom2ToggleControl);
-                    ToggleVisibility(sender1);
+                    TextBlock contentTextBlock = (TextBlock)Custom2ToggleControl.Template.FindName("ContentControlTextBlock", Custom2ToggleControl);
+                    ToggleVisibility(contentTextBlock);
                 }
             }
             else if (e.Key == Key.Escape)
             {
                 ToggleVisibility(Custom2TextBox);
                 Custom2TextBox.Text = Custom2ProfileText;
-                TextBlock sender2 = (TextBlock)Custom2ToggleControl.Template.FindName("ContentControlTextBlock", Custom2ToggleControl);
-                ToggleVisibility(sender2);
+                TextBlock contentTextBlock = (TextBlock)Custom2ToggleControl.Template.FindName("ContentControlTextBlock", Custom2ToggleControl);
+                ToggleVisibility(contentTextBlock);
             }
         }
 
@@ -422,14 +422,14 @@ namespace Fentetia.Pcee.Editor
         {
             // The box is handed to the worker as its state argument. Focus, Keyboard.Focus and
             // SelectAll then run through the box's own dispatcher.
-            ThreadPool.QueueUserWorkItem(new WaitCallback(delegate(object focusThread)
+            ThreadPool.QueueUserWorkItem(new WaitCallback(delegate(object state)
             {
-                TextBox tempBox = (TextBox)focusThread;
-                tempBox.Dispatcher.Invoke(DispatcherPriority.Normal, new ForceFocusDelegate(delegate
+                TextBox textBox = (TextBox)state;
+                textBox.Dispatcher.Invoke(DispatcherPriority.Normal, new ForceFocusDelegate(delegate
                 {
-                    tempBox.Focus();
-                    Keyboard.Focus(tempBox);
-                    tempBox.SelectAll();
+                    textBox.Focus();
+                    Keyboard.Focus(textBox);
+                    textBox.SelectAll();
                 }));
             }), FocusedBox);
         }
